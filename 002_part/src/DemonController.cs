@@ -135,7 +135,7 @@ public class DemonController : MonoBehaviour
     public void StartGeneratingObstacles()
     {
         // Random start index so powerup order differs each run; an empty purchase list gives 0 and
-        // the later modulo throws.
+        // no powerup spawns.
         powerupIndex = Random.Range(0, SaveDataManager.Instance.saveData.powerupsPurchased.Count);
         StartCoroutine("GenerateObstacles");
         // First powerup after 15 seconds, then one every 60.
@@ -154,6 +154,9 @@ public class DemonController : MonoBehaviour
 
     void GeneratePowerup()
     {
+        if (SaveDataManager.Instance.saveData.powerupsPurchased.Count == 0)
+            return;
+
         // The index is incremented before use, so the first powerup is one past the random start,
         // wrapping by modulo.
         powerupPurchasedIndex = SaveDataManager.Instance.saveData.powerupsPurchased[++powerupIndex % SaveDataManager.Instance.saveData.powerupsPurchased.Count];

@@ -301,6 +301,15 @@ public class GameUIManager : MonoBehaviour
 
     public void PickupSlowMotion()
     {
+        slowMoEffect.SetActive(true);
+        Time.timeScale = 0.5f;
+        // 2.5 slowed seconds last 5 real ones.
+        IEnumeratorTools.DelayedCall(() =>
+        {
+            Time.timeScale = 1;
+            slowMoEffect.SetActive(false);
+            ToggleSlowMotion(false);
+        }, new WaitForSeconds(2.5f));
     }
 
     public void ManageShieldPickup(bool state)

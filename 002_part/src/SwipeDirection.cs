@@ -1,0 +1,8 @@
+public enum SwipeDirection
+{
+    Null,
+    Up,
+    Down,
+    Left,
+    Right
+}
