@@ -188,6 +188,9 @@ public static class Scenes
         Serialized(demon, "powerupPrefabs", powerups);
 
         // Environment.
+        RenderSettings.fogColor = new Color(0.1f, 0f, 0.15f);
+        RenderSettings.fogStartDistance = 70;
+        RenderSettings.fogEndDistance = 100;
         var light = Make("Directional Light").AddComponent<Light>();
         light.transform.position = new Vector3(0, 10, 0);
         var inside = Surface("TubeInside", new Color(0.8f, 0.8f, 0.9f));
@@ -196,7 +199,8 @@ public static class Scenes
         bend.m_Light = light.transform;
         bend.m_BendController = Make("BendController").AddComponent<BendControllerRadial>();
         var changer = Make("TextureChanger").AddComponent<TextureChanger>();
-        for (int phase = 1; phase <= 3; phase++)
+        // One texture per phase, and a fourth for the win, which is raised as phase 4.
+        for (int phase = 1; phase <= 4; phase++)
         {
             changer.inside.Add(new Texture2D(4, 4) { name = "Inside" + phase });
             changer.outside.Add(new Texture2D(4, 4) { name = "Outside" + phase });

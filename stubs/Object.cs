@@ -102,7 +102,7 @@ namespace UnityEngine
         public GameObject(string name = "", params Type[] types)
         {
             this.name = name;
-            scene = Host.sceneBeingBuilt;
+            scene = Host.sceneBeingBuilt >= 0 ? Host.sceneBeingBuilt : Host.activeScene;
             transform = new Transform { gameObject = this };
             components.Add(transform);
             Host.objects.Add(this);
