@@ -52,8 +52,8 @@ public static class Program
                     Host.Focus(bool.Parse(words[1]));
                     return null;
                 case "show":
-                    return string.Join("\n", Host.Texts().Select(t => t.name + ": " + t.text)) +
-                           "\npanels: " + string.Join(", ", Scenes.panels.Where(p => p && p.activeInHierarchy).Select(p => p.name));
+                    return string.Join("\n", Host.Texts().Select(t => t.name + ": " + t.text)
+                        .Append("panels: " + string.Join(", ", Scenes.panels.Where(p => p && p.activeInHierarchy).Select(p => p.name))));
                 default:
                     return "unknown command: " + words[0];
             }
