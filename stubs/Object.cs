@@ -198,7 +198,7 @@ namespace UnityEngine
             set => localRotation = parent ? Quaternion.Inverse(parent.rotation) * value : value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 up => rotation * Vector3.up;
 
         public Vector3 forward
