@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -96,6 +97,14 @@ public class RunTests : GameTest
         Assert.Equal("PHASE 2", Text("Phase"));
         Assert.Equal("Inside2", Game.renderers[0].material.mainTexture.name);
         Assert.InRange(Game.overallSpeedMultiplier, 2.585f, 2.6f);
+        Assert.Equal(new[] { false, true, false }, Runner.characters.Select(c => c.activeSelf));
+        Game.GameTimer = 0.05f;
+        Host.RunSeconds(0.1f);
+        Assert.Equal(new[] { false, false, true }, Runner.characters.Select(c => c.activeSelf));
+        Game.GameTimer = 0.05f;
+        Host.RunSeconds(0.1f);
+        Assert.Equal(4, Game.phase);
+        Assert.Equal(new[] { false, false, true }, Runner.characters.Select(c => c.activeSelf));
         Save.Score = 999;
         Assert.Equal("999", Text("Score"));
         Save.Score = 1234;
@@ -194,6 +203,10 @@ public class RunTests : GameTest
         Assert.True(GameUIManager.Instance.gameplayUI.activeSelf);
         Assert.False(GameUIManager.Instance.gameoverUI.activeSelf);
         Assert.Equal(-40, Alien.position.z);
+        Host.RunSeconds(1.1f);
+        Assert.Equal(Game.overallSpeedMultiplier, Game.SpeedMultiplier);
+        Host.RunSeconds(6);
+        Assert.NotNull(Object.FindObjectOfType<BombController>());
     }
 
     [Fact]

@@ -41,6 +41,8 @@ public class PlayerController : MonoBehaviour
         GameUIManager.Instance.rightButton.onPointerUp.AddListener(() => isRightButtonHeld = false);
 
         GameManager.Instance.OnWatchedVideoToContinue += Instance_OnWatchedVideoToContinue;
+        // The win raises phase 4: the last form stays on.
+        GameManager.Instance.OnPhaseChange += (phase) => SwitchCharacter(Mathf.Min(phase, characters.Length));
     }
 
     private void OnDestroy()
@@ -53,8 +55,10 @@ public class PlayerController : MonoBehaviour
     {
         Health = 100;
         isDead = false;
-        isPlayerMoving = true;
         animator.Play("Run");
+        // A catch during a fall skips the fall clip's ContinueMoving event; restart the run as after a fall.
+        DemonController.Instance.StopGeneratingObstacles();
+        GameManager.Instance.PlayerStandUp();
     }
 
     private void Update()
