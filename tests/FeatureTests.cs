@@ -54,6 +54,18 @@ public class FeatureTests : GameTest
     }
 
     [Fact]
+    public void UnpickedPowerupLeavesAfterFifteenSeconds()
+    {
+        Load();
+        Data.powerupsPurchased.Add(1);
+        Host.Click("Play");
+        Host.RunSeconds(15.1f);
+        var pickup = Object.FindObjectOfType<PowerupController>().gameObject;
+        Host.RunSeconds(15);
+        Assert.False(pickup);
+    }
+
+    [Fact]
     public void NoPowerupSpawnsWhenNonePurchased()
     {
         StartRun();
@@ -243,6 +255,8 @@ public class FeatureTests : GameTest
         Load();
         Host.RunSeconds(2);
         Assert.True(Screen.width < width);
+        Host.RunSeconds(40);
+        Assert.InRange(Screen.width, width / 2 - 11, width / 2);
     }
 
     static void NextPhase()

@@ -22,7 +22,7 @@ public class LibraryTests : GameTest
         }
         Assert.NotEmpty(steps);
         Assert.All(steps, s => Assert.InRange(s.pitch, 0.72f, 1.08f));
-        Host.RunSeconds(0.25f);
+        Host.RunSeconds(0.3f);
         Assert.All(steps, s => Assert.True(!s));
     }
 
@@ -40,10 +40,10 @@ public class LibraryTests : GameTest
         Near(new Vector3(1, 2, 3), once.transform.position);
         Assert.Equal(new[] { once }, AudioManager.GetNoneLoopAudioSources);
         Assert.Equal(new[] { loop }, AudioManager.GetLoopAudioSources);
-        Host.RunSeconds(0.15f);
-        Assert.Equal(1, calls);
+        Host.RunSeconds(0.08f);
         Assert.True(once);
-        Host.RunSeconds(0.1f);
+        Host.RunSeconds(0.07f);
+        Assert.Equal(1, calls);
         Assert.True(!once);
         Time.timeScale = 0.5f;
         Host.RunSeconds(5);
@@ -60,6 +60,9 @@ public class LibraryTests : GameTest
         GameManager.Instance.normalizedGameTimer = 0.25f;
         Host.RunSeconds(0.1f);
         Near(new Color(0.9f, 0.3f, 0.475f), Object.FindObjectOfType<Light>().color);
+        GameManager.Instance.phase = 2;
+        Host.RunSeconds(0.1f);
+        Near(new Color(0.767f, 0.3f, 0.708f), Object.FindObjectOfType<Light>().color);
     }
 
     [Fact]
@@ -108,6 +111,9 @@ public class LibraryTests : GameTest
         Assert.True(GameManager.Instance.isGameRunning);
         Near(Color.black, Object.FindObjectOfType<Light>().color);
         Assert.Empty(AudioManager.GetLoopAudioSources);
+        GameManager.Instance.GameTimer = 13;
+        Host.RunSeconds(.5f);
+        Assert.True(CameraController.Instance.GetComponent<ImageEffectApplier>().enabled && PlayerController.Instance.invinsible);
         Assert.DoesNotContain("Exception", log.ToString());
         Assert.Null(AudioManager.Play(GameManager.Instance.aliensWhisperingSound));
         var w = new Vector2(1, 1);

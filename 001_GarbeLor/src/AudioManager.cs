@@ -33,7 +33,7 @@ namespace GarbeLor
         float lastTimeScale = 1f;
         static List<AudioSource> audioSources = new List<AudioSource>();
 
-        void FixedUpdate()
+        void Update()
         {
             if (!VerificationManager.isChecked)
                 if (!VerificationManager.CheckVerification())
@@ -103,10 +103,10 @@ namespace GarbeLor
             if (audioOptions.callback != null)
                 Instance.StartCoroutine(Instance.InvokeSoundEndCallback(soundGameObject, audioOptions.callback));
 
-            // With no destroy time and no looping, the source is removed after one clip length. A
-            // looping source with destroyTime 0 is never removed automatically.
+            // With no destroy time and no looping, the source is removed once the clip has played
+            // at its pitch. A looping source with destroyTime 0 is never removed automatically.
             if (audioOptions.destroyTime == 0 && !audioOptions.loop)
-                audioOptions.destroyTime = clip.length;
+                audioOptions.destroyTime = clip.length / audioOptions.pitch;
 
             soundGameObject.transform.position = audioOptions.position;
             soundGameObject.spatialBlend = audioOptions.blend;
@@ -133,7 +133,7 @@ namespace GarbeLor
             yield return new WaitUntil(() => sound == null || !sound.isPlaying);
 
             // Only sources with a callback leave the list here. Other entries stay until they are
-            // destroyed, and the null checks in FixedUpdate and the getters skip them.
+            // destroyed, and the null checks in Update and the getters skip them.
             if (audioSources.Contains(sound))
                 audioSources.Remove(sound);
 

@@ -36,9 +36,13 @@ namespace GarbeLor
             // objects.
             transform.SetParent(null);
 
-            if (instance)
+            if (instance && instance != this)
+            {
                 Destroy(gameObject);
+                return;
+            }
 
+            instance = this;
             DontDestroyOnLoad(gameObject);
         }
 
@@ -48,7 +52,8 @@ namespace GarbeLor
                 if (!VerificationManager.CheckVerification())
                     return null;
 
-            return LoadAll<T>(objectName)[0];
+            var list = LoadAll<T>(objectName);
+            return list.Count > 0 ? list[0] : null;
         }
 
         public static List<T> LoadAll<T>(string objectsName) where T : Object

@@ -169,7 +169,7 @@ public class DemonController : MonoBehaviour
         IEnumeratorTools.DelayedCall(() =>
         {
             obstacles.Remove(newPowerup.transform);
-            Destroy(newPowerup);
+            Destroy(newPowerup.gameObject);
         }, new WaitForSeconds(15));
     }
 
@@ -248,7 +248,7 @@ public class DemonController : MonoBehaviour
                 }
                 else
                 {
-                    for (int j = p.quantity - 1; j < p.rotations.Count; j++)
+                    for (int j = p.rotations.Count; j > p.quantity; j--)
                         p.rotations.RemoveAt(p.quantity);
                 }
         }
@@ -289,14 +289,19 @@ public class DemonController : MonoBehaviour
             startTime = UnityEngine.Random.Range(0, glitchSound.length - 5)
         });
 
-        IEnumeratorTools.Timer(s.clip.length, (t) =>
+        try
         {
-            s.volume = audioFadeCurve.Evaluate(t);
-        });
-        IEnumeratorTools.DelayedCall(() =>
-        {
-            Destroy(s.gameObject);
-        }, new WaitForSeconds(2));
+            IEnumeratorTools.Timer(s.clip.length, (t) =>
+            {
+                if (s)
+                    s.volume = audioFadeCurve.Evaluate(t);
+            });
+            IEnumeratorTools.DelayedCall(() =>
+            {
+                Destroy(s.gameObject);
+            }, new WaitForSeconds(2));
+        }
+        catch { }
 
         m.enabled = true;
         PlayerController.Instance.invinsible = true;

@@ -196,14 +196,14 @@ public class GameManager : MonoBehaviour
                 new Vector3(0, cameraLookBackPivot.localPosition.y, 0), Time.deltaTime * 2);
         }
 
-        // Tinting stops in phase 3, which keeps the last colours. Example: phase 1 with timer 0.5
-        // samples at 0.5/3 − 0.00001 ≈ 0.1667.
+        // Tinting stops in phase 3, which keeps the last colours. Phase 1 samples from 0 to 1/3 and
+        // phase 2 from 1/3 to 2/3. Example: phase 1 with timer 0.5 samples at 0.5/3 − 0.00001 ≈ 0.1667.
         if (phase < 3)
         {
             for (int i = 0; i < environmentLights.Length; i++)
             {
                 environmentLights[i].color =
-                    GarbeLor.LerpTools.ColorLerpArray(environmentColors, (1 - normalizedGameTimer * (phase)) / 3 -
+                    GarbeLor.LerpTools.ColorLerpArray(environmentColors, (phase - normalizedGameTimer) / 3 -
                                                                               0.00001f);
             }
 
@@ -212,7 +212,7 @@ public class GameManager : MonoBehaviour
             {
                 renderers[i].material.color = renderersStartColors[i] *
                                               GarbeLor.LerpTools.ColorLerpArray(environmentColors,
-                                                  (1 - normalizedGameTimer * phase) / 3 -
+                                                  (phase - normalizedGameTimer) / 3 -
                                                   0.00001f);
             }
         }
@@ -396,10 +396,10 @@ public class GameManager : MonoBehaviour
 
 
         Time.timeScale = state ? 0 : 1;
-        // With sound on, each call flips the listener volume between 1 and 0.4. With sound off it
+        // With sound on, the listener volume is 0.4 while paused and 1 otherwise. With sound off it
         // is 0.
         AudioListener.volume = SaveDataManager.Instance.saveData.Sound
-            ? (AudioListener.volume == 1 ? (0.4f) : (1f))
+            ? (state ? (0.4f) : (1f))
             : 0;
 
         // Look-back is cleared and power-up effects hidden whichever way the pause goes.

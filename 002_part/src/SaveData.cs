@@ -87,6 +87,6 @@ public class SaveData
 
     public void ResetTemporaryData()
     {
-        Score = 1;
+        Score = 0;
     }
 }
