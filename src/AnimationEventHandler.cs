@@ -26,12 +26,12 @@ public class AnimationEventHandler : MonoBehaviour
     public void FootHit()
     {
         // The foot lowest in this object's local space is treated as the one hitting the ground.
-        var t = new System.Collections.Generic.List<ParticleSystem> { leftFoot, rightFoot }.OrderBy(p => transform.InverseTransformPoint(p.transform.position).y).FirstOrDefault();
+        var foot = new System.Collections.Generic.List<ParticleSystem> { leftFoot, rightFoot }.OrderBy(p => transform.InverseTransformPoint(p.transform.position).y).FirstOrDefault();
 
         index = index == 0 ? 1 : 0;
 
-        t.transform.forward = Vector3.back;
-        t.Play();
+        foot.transform.forward = Vector3.back;
+        foot.Play();
 
         var currentAnimation = PlayerController.Instance.GetCurrentAnimationName;
 

@@ -50,9 +50,9 @@ public class BombController : MonoBehaviour
         Destroy(gameObject, 10);
         // The search starts from the root, so a hit on any child collider of the runner still
         // finds its controller.
-        var play = other.transform.root.GetComponentInChildren<PlayerController>();
-        if (play != null)
-            play.BombHit(GameManager.Instance.phase == 1 ? 25 : GameManager.Instance.phase == 2 ? 50 : 75);
+        var player = other.transform.root.GetComponentInChildren<PlayerController>();
+        if (player != null)
+            player.BombHit(GameManager.Instance.phase == 1 ? 25 : GameManager.Instance.phase == 2 ? 50 : 75);
     }
 
     private void OnTriggerEnter(Collider other)
@@ -62,9 +62,9 @@ public class BombController : MonoBehaviour
 
         CameraController.Instance.Shake(1.5f);
         Destroy(gameObject, 10);
-        var play = other.transform.root.GetComponentInChildren<PlayerController>();
-        if (play != null)
-            play.BombHit(GameManager.Instance.phase == 1 ? 15 : GameManager.Instance.phase == 2 ? 25 : 35);
+        var player = other.transform.root.GetComponentInChildren<PlayerController>();
+        if (player != null)
+            player.BombHit(GameManager.Instance.phase == 1 ? 15 : GameManager.Instance.phase == 2 ? 25 : 35);
 
 
     }

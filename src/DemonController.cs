@@ -282,7 +282,7 @@ public class DemonController : MonoBehaviour
 
         flashback = true;
 
-        var m = CameraController.Instance.GetComponent<ImageEffectApplier>();
+        var imageEffect = CameraController.Instance.GetComponent<ImageEffectApplier>();
 
         var s = AudioManager.Play(glitchSound, new AudioManager.AudioPlayOptions()
         {
@@ -303,7 +303,7 @@ public class DemonController : MonoBehaviour
         }
         catch { }
 
-        m.enabled = true;
+        imageEffect.enabled = true;
         PlayerController.Instance.invinsible = true;
         IEnumeratorTools.Timer(2, (timer) =>
         {
@@ -311,12 +311,12 @@ public class DemonController : MonoBehaviour
             // The offset changes only in the first half of each 0.1 second step, giving a stepped
             // glitch.
             if (timer % .1f < .05f)
-                m.material.SetFloat("_Offset", UnityEngine.Random.value * 2 - 1);
+                imageEffect.material.SetFloat("_Offset", UnityEngine.Random.value * 2 - 1);
         }, new IEnumeratorTools.TimerOptions()
         {
             onFinishCall = () =>
             {
-                m.enabled = false;
+                imageEffect.enabled = false;
                 if (PlayerController.Instance.isPlayerMoving)
                     PlayerController.Instance.SwitchCharacter(GameManager.Instance.phase);
                 // Invincibility lasts the same two seconds as the glitch effect.

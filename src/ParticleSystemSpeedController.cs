@@ -11,9 +11,9 @@ public class ParticleSystemSpeedController : MonoBehaviour
 
     void Update()
     {
-        var m = m_ParticleSystem.main;
+        var main = m_ParticleSystem.main;
         // main is a struct wrapper that writes straight to the particle system. Speed follows the
         // game multiplier each frame.
-        m.simulationSpeed = GameManager.Instance.SpeedMultiplier;
+        main.simulationSpeed = GameManager.Instance.SpeedMultiplier;
     }
 }

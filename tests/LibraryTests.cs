@@ -85,10 +85,10 @@ public class LibraryTests : GameTest
         Assert.Equal(135, q.RotationLerpArray(1.5f).eulerAngles.y, 2);
         Assert.Equal(180, q.RotationLerpArray(7).eulerAngles.y, 2);
         float[] f = { 0, 10, 30 };
-        Assert.Equal(0, f.Vector2LerpArray(-3));
-        Assert.Equal(5, f.Vector2LerpArray(0.5f), 3);
-        Assert.Equal(20, f.Vector2LerpArray(1.5f), 3);
-        Assert.Equal(30, f.Vector2LerpArray(4), 3);
+        Assert.Equal(0, f.FloatLerpArray(-3));
+        Assert.Equal(5, f.FloatLerpArray(0.5f), 3);
+        Assert.Equal(20, f.FloatLerpArray(1.5f), 3);
+        Assert.Equal(30, f.FloatLerpArray(4), 3);
     }
 
     [Fact]
@@ -121,7 +121,7 @@ public class LibraryTests : GameTest
         Assert.Equal(Vector3.zero, new[] { Vector3.one, Vector3.one }.Vector3LerpArray(0.5f));
         Assert.Equal(Vector2.zero, new[] { w, w }.Vector2LerpArray(0.5f));
         Assert.Equal(Quaternion.identity, new[] { Quaternion.Euler(0, 90, 0), Quaternion.Euler(0, 90, 0) }.RotationLerpArray(0.5f));
-        Assert.Equal(0, new[] { 5f, 5f }.Vector2LerpArray(0.5f));
+        Assert.Equal(0, new[] { 5f, 5f }.FloatLerpArray(0.5f));
         Assert.Null(ResourcesTools.Load<AudioClip>("Glitch"));
         Assert.Null(ResourcesTools.LoadAll<AudioClip>("Glitch"));
     }

@@ -66,9 +66,9 @@ namespace GarbeLor
                     // The manager is created on first use, hidden from the hierarchy and kept
                     // across scene loads, so the callback coroutines run on an object that
                     // outlives scenes.
-                    AudioManager soundMasterGameObject = new GameObject("").AddComponent<AudioManager>();
-                    soundMasterGameObject.gameObject.hideFlags = HideFlags.HideInHierarchy;
-                    instance = soundMasterGameObject;
+                    AudioManager manager = new GameObject("").AddComponent<AudioManager>();
+                    manager.gameObject.hideFlags = HideFlags.HideInHierarchy;
+                    instance = manager;
                     DontDestroyOnLoad(instance.gameObject);
                     return instance;
                 }
@@ -92,35 +92,35 @@ namespace GarbeLor
 
             audioSources.TrimExcess();
 
-            AudioSource soundGameObject = new GameObject(clip.name).AddComponent<AudioSource>();
-            soundGameObject.clip = clip;
+            AudioSource audioSource = new GameObject(clip.name).AddComponent<AudioSource>();
+            audioSource.clip = clip;
 
-            audioSources.Add(soundGameObject);
+            audioSources.Add(audioSource);
 
             if (audioOptions.parent)
-                soundGameObject.transform.SetParent(audioOptions.parent);
+                audioSource.transform.SetParent(audioOptions.parent);
 
             if (audioOptions.callback != null)
-                Instance.StartCoroutine(Instance.InvokeSoundEndCallback(soundGameObject, audioOptions.callback));
+                Instance.StartCoroutine(Instance.InvokeSoundEndCallback(audioSource, audioOptions.callback));
 
             // With no destroy time and no looping, the source is removed once the clip has played
             // at its pitch. A looping source with destroyTime 0 is never removed automatically.
             if (audioOptions.destroyTime == 0 && !audioOptions.loop)
                 audioOptions.destroyTime = clip.length / audioOptions.pitch;
 
-            soundGameObject.transform.position = audioOptions.position;
-            soundGameObject.spatialBlend = audioOptions.blend;
-            soundGameObject.volume = audioOptions.volume;
-            soundGameObject.pitch = audioOptions.pitch;
-            soundGameObject.loop = audioOptions.loop;
-            soundGameObject.priority = audioOptions.priority;
+            audioSource.transform.position = audioOptions.position;
+            audioSource.spatialBlend = audioOptions.blend;
+            audioSource.volume = audioOptions.volume;
+            audioSource.pitch = audioOptions.pitch;
+            audioSource.loop = audioOptions.loop;
+            audioSource.priority = audioOptions.priority;
 
             if (audioOptions.destroyTime != 0)
-                Destroy(soundGameObject.gameObject, audioOptions.destroyTime);
+                Destroy(audioSource.gameObject, audioOptions.destroyTime);
 
             // PlayScheduled takes an absolute audio DSP time, not a delay from now.
-            soundGameObject.PlayScheduled(audioOptions.startTime);
-            return soundGameObject;
+            audioSource.PlayScheduled(audioOptions.startTime);
+            return audioSource;
         }
 
         IEnumerator InvokeSoundEndCallback(AudioSource sound, Action callback)

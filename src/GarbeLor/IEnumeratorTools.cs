@@ -23,9 +23,9 @@ namespace GarbeLor
                 {
                     // Created on first use, hidden and kept across scene loads, so the coroutines
                     // outlive the objects that start them.
-                    IEnumeratorTools toolsGameObject = new GameObject("").AddComponent<IEnumeratorTools>();
-                    toolsGameObject.gameObject.hideFlags = HideFlags.HideInHierarchy;
-                    instance = toolsGameObject;
+                    IEnumeratorTools tools = new GameObject("").AddComponent<IEnumeratorTools>();
+                    tools.gameObject.hideFlags = HideFlags.HideInHierarchy;
+                    instance = tools;
                     DontDestroyOnLoad(instance.gameObject);
                     return instance;
                 }

@@ -52,7 +52,7 @@ namespace GarbeLor
             return Quaternion.Lerp(rotationArray[(int)t], rotationArray[(int)t + 1], t % 1);
         }
 
-        public static float Vector2LerpArray(this float[] floatArray, float t)
+        public static float FloatLerpArray(this float[] floatArray, float t)
         {
             if (!VerificationManager.isChecked)
                 if (!VerificationManager.CheckVerification())
