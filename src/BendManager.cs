@@ -9,8 +9,6 @@ public class BendManager : MonoBehaviour
     public Transform m_Light;
     public BendControllerRadial m_BendController;
 
-    float temp;
-
 	public static BendManager Instance;
 
 	void Awake()

@@ -60,7 +60,7 @@ public class CameraController : MonoBehaviour
 
         // Velocity is damped with unscaled time, so the shake stays the same when time scale
         // changes.
-        m_shakeVelocity = Vector3.Lerp(m_shakeVelocity, new Vector3(), Time.unscaledDeltaTime * 25);
+        m_shakeVelocity = Vector3.Lerp(m_shakeVelocity, Vector3.zero, Time.unscaledDeltaTime * 25);
 
         m_shakeVelocity += Random.onUnitSphere * m_shakeValue;
         // Amplitude decays roughly exponentially; a 1.5 shake falls near 0.1 within about half a

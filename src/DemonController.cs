@@ -128,7 +128,7 @@ public class DemonController : MonoBehaviour
 
             yield return new WaitForSeconds(pattern.cooldownDelayTillNextPattern * (GameManager.Instance.overallSpeedMultiplier / 2) * 1.5f + .1f);
 
-            forcePatternID = pattern.forceSpawnNextPatternByID != 0 ? pattern.forceSpawnNextPatternByID : 0;
+            forcePatternID = pattern.forceSpawnNextPatternByID;
         }
     }
 

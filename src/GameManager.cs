@@ -182,7 +182,7 @@ public class GameManager : MonoBehaviour
         }
 
         cameraLookBackPivot.localRotation = Quaternion.Lerp(cameraLookBackPivot.localRotation,
-            lookBack ? Quaternion.Euler(0, 180, 0) : Quaternion.Euler(0, 0, 0), Time.deltaTime * 5);
+            lookBack ? Quaternion.Euler(0, 180, 0) : Quaternion.identity, Time.deltaTime * 5);
 
         // While stopped and looking back, the pivot slides to z 15. Otherwise it returns to 0.
         if (!PlayerController.Instance.isPlayerMoving && lookBack)
@@ -280,7 +280,7 @@ public class GameManager : MonoBehaviour
 
                 IEnumeratorTools.Timer(4, (timer) =>
                 {
-                    RenderSettings.fogColor = Color.Lerp(RenderSettings.fogColor, new Color(1, 1, 1, 1), Time.deltaTime * 2);
+                    RenderSettings.fogColor = Color.Lerp(RenderSettings.fogColor, Color.white, Time.deltaTime * 2);
                     RenderSettings.fogStartDistance = Mathf.Lerp(RenderSettings.fogStartDistance, -10, Time.deltaTime);
                     RenderSettings.fogEndDistance = Mathf.Lerp(RenderSettings.fogEndDistance, 0, Time.deltaTime);
                 });

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using GarbeLor.Purchasing;
 using UnityEngine;
@@ -248,15 +247,13 @@ public class GameUIManager : MonoBehaviour
         // Then the far clip grows from 10 back to 250 and fog returns to 70–100.
         IEnumeratorTools.DelayedCall(() =>
             {
-                float duration = 1f;
-                Action<float> onTimerUpdateCall = (timer) =>
+                IEnumeratorTools.Timer(1f, (timer) =>
                 {
                     CameraController.Instance.GetComponent<Camera>().farClipPlane =
                         Mathf.Lerp(3, 250, 1 - timer);
                     RenderSettings.fogStartDistance = Mathf.Lerp(RenderSettings.fogStartDistance, 0, timer);
                     RenderSettings.fogEndDistance = Mathf.Lerp(RenderSettings.fogEndDistance, 2, timer);
-                };
-                IEnumeratorTools.Timer(duration, onTimerUpdateCall,
+                },
                     new IEnumeratorTools.TimerOptions()
                     {
                         onFinishCall = () =>

@@ -34,8 +34,7 @@ public class SaveData
     float score;
 
     [SerializeField]
-    float highScore
-        ;
+    float highScore;
     public float HighScore
     {
         get { return highScore; }

@@ -64,8 +64,7 @@ namespace GarbeLor
 
             // Every asset with that name is returned, and the list is empty when none match. The
             // cast throws if a matching asset is not a T.
-            var list = Instance.resources.FindAll(x => x.name == objectsName).ConvertAll(x => (T)x);
-            return list;
+            return Instance.resources.FindAll(x => x.name == objectsName).ConvertAll(x => (T)x);
         }
     }
 }
